@@ -84,7 +84,7 @@ public class Utils : MonoBehaviour
 	{
 	}
 
-	public static void AnalyticsEvent(string category, string action, string label)
+	public static void AnalyticsEvent(string category, string action, string label = null)
 	{
 	}
 
