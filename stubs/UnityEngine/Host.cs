@@ -195,7 +195,7 @@ namespace UnityEngine
 		{
 			o.destroyed = true;
 			GameObject go = o as GameObject;
-			if (go != null) {
+			if ((object)go != null) {
 				foreach (Component c in go.components) {
 					c.destroyed = true;
 				}

@@ -42,6 +42,12 @@ namespace UnityEngine
 			}
 		}
 
+		public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
+		{
+			t = Mathf.Clamp(t, 0, 1);
+			return a + (b - a) * t;
+		}
+
 		public static float Distance(Vector2 a, Vector2 b)
 		{
 			return (a - b).magnitude;
@@ -166,6 +172,8 @@ namespace UnityEngine
 		public static float Sin(float f) { return (float)Math.Sin(f); }
 		public static float Cos(float f) { return (float)Math.Cos(f); }
 		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
+
+		public static int Min(int a, int b) { return a < b ? a : b; }
 
 		public static float Clamp(float value, float min, float max)
 		{

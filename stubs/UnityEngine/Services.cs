@@ -66,6 +66,7 @@ namespace UnityEngine
 		public static float timeScale = 1;
 		public static float fixedDeltaTime { get { return 1f / 60f; } }
 		public static float deltaTime { get { return fixedDeltaTime * timeScale; } }
+		public static float unscaledDeltaTime { get { return fixedDeltaTime; } }
 		public static float time { get; internal set; }
 		public static float timeSinceLevelLoad { get; internal set; }
 	}

@@ -31,7 +31,7 @@ public class ShadowController : MonoBehaviour
 		flying.Init(flyingAnimSprites, 12, false);
 		gliding.Init(glidingAnimSprites, 12, false);
 		twisting.Init(twistingAnimSprites, 12, false);
-		twistingLeft.Init(twistingAnimSprites, 12, false);
+		twistingLeft.Init(twistingLeftAnimSprites, 12, false);
 		dead.Init(deadAnimSprites, 12, false);
 		sidewayTransition.Init(sidewayTransitionAnimSprites, 12, false);
 		

@@ -75,6 +75,7 @@ public class TileMap : MonoBehaviour
 					newTile.transform.parent = gameObject.transform;
 					
 					tileList2[currentTileIndex] = newTile;
+					tileList[currentTileIndex] = new Tile(newTile);
 				}
 			}
 			

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class AdUnit {
+	public Texture2D image;
+	public string url;
+}
