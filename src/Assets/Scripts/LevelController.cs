@@ -397,6 +397,7 @@ public class LevelController : MonoBehaviour {
             int height = XmlConvert.ToInt32(levelNode.Attributes.GetNamedItem("h").Value);
 
             map.setSize(width, height);
+            bg2.setSize(width, height);
             
             foreach (XmlNode info in levelNode.ChildNodes) {
                 if (info.Name == "active" && info.FirstChild.NodeType == XmlNodeType.Text) {
