@@ -50,11 +50,6 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original)
 		{
-			Component component = original as Component;
-			if (component != null) {
-				GameObject copy = Host.Instantiate(component.gameObject);
-				return copy.GetComponent(component.GetType());
-			}
 			return Host.Instantiate((GameObject)original);
 		}
 
@@ -67,11 +62,7 @@ namespace UnityEngine
 
 		public static void DontDestroyOnLoad(Object target)
 		{
-			GameObject go = target as GameObject;
-			if (target is Component) {
-				go = ((Component)target).gameObject;
-			}
-			go.kept = true;
+			((GameObject)target).kept = true;
 		}
 	}
 
@@ -189,7 +180,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return gameObject.transform; } }
-		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 		public Renderer renderer { get { return gameObject.renderer; } }
 		public Collider2D collider2D { get { return gameObject.collider2D; } }
 		public Rigidbody2D rigidbody2D { get { return gameObject.rigidbody2D; } }

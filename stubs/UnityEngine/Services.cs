@@ -73,7 +73,6 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None,
 		Backspace,
 		Space,
 		Escape
