@@ -67,6 +67,17 @@ public abstract class GameTest : IDisposable
 		return Host.Objects.Select(go => go.GetComponent<T>()).First(c => c != null);
 	}
 
+	// Takes off along the tunnel, collects the doves ahead, then turns right into the floor.
+	protected void FlyIntoTheFloor()
+	{
+		Run("frames 10", "click player", "seconds 1", "press right", "seconds 1", "release", "seconds 2");
+	}
+
+	protected string Text(string name)
+	{
+		return Find(name).GetComponent<TextMesh>().text;
+	}
+
 	protected string SpriteOf(string name)
 	{
 		return ((SpriteRenderer)Find(name).renderer).sprite.name;

@@ -11,11 +11,6 @@ public class HighScoreTests : GameTest
 		HighScore.instance = new HighScore();
 	}
 
-	string Text(string name)
-	{
-		return Find(name).GetComponent<TextMesh>().text;
-	}
-
 	bool Shown(string name)
 	{
 		return Host.Objects.Any(go => go.name == name && go.activeInHierarchy);
@@ -24,7 +19,8 @@ public class HighScoreTests : GameTest
 	void CrashAndOpenTable()
 	{
 		Start("Level");
-		Run("frames 10", "click player", "press right", "seconds 3", "release", "seconds 2", "click leaderboardButton", "frames 2");
+		FlyIntoTheFloor();
+		Run("click leaderboardButton", "frames 2");
 	}
 
 	[Fact]

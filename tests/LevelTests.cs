@@ -6,12 +6,6 @@ using Xunit;
 // Jobs 5 and 6: the endless level and the ending panel.
 public class LevelTests : GameTest
 {
-	// Takes off along the tunnel, collects the doves ahead, then turns right into the floor.
-	void FlyIntoTheFloor()
-	{
-		Run("frames 10", "click player", "seconds 1", "press right", "seconds 1", "release", "seconds 2");
-	}
-
 	PlayerController Player { get { return Find<PlayerController>(); } }
 
 	[Fact]

@@ -5,11 +5,6 @@ using Xunit;
 // Job 8: pack selection; job 9: end of pack; job 10: final ending.
 public class PackTests : GameTest
 {
-	string Text(string name)
-	{
-		return Find(name).GetComponent<TextMesh>().text;
-	}
-
 	// Drags the packs one screen to the left: the next pack comes in.
 	void DragToNext()
 	{

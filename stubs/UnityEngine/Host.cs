@@ -50,12 +50,9 @@ namespace UnityEngine
 		{
 			pendingScene = null;
 			pendingAsync = null;
-			foreach (GameObject go in objects.ToArray()) {
+			foreach (GameObject go in objects) {
 				if (!Root(go).kept) {
-					go.destroyed = true;
-					foreach (Component c in go.components) {
-						c.destroyed = true;
-					}
+					MarkDestroyed(go);
 				}
 			}
 			Sweep();
@@ -68,10 +65,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (GameObject go in objects) {
-				go.destroyed = true;
-				foreach (Component c in go.components) {
-					c.destroyed = true;
-				}
+				MarkDestroyed(go);
 			}
 			Sweep();
 			coroutines.Clear();
