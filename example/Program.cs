@@ -52,7 +52,12 @@ public static class Program
 			Host.SetMouse(mouse, false);
 			break;
 		case "key":
-			Host.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), argument));
+			KeyCode key;
+			if (!Enum.TryParse(argument, true, out key)) {
+				Host.Output("unknown key " + argument);
+				break;
+			}
+			Host.PressKey(key);
 			Host.Frame();
 			break;
 		case "type":

@@ -78,6 +78,52 @@ public class LevelTests : GameTest
 	}
 
 	[Fact]
+	public void TheBestScoreFlashesOnceThoughTheCountStaysPastIt()
+	{
+		Saved("bestScore", 2);
+		Start("Level");
+		FlyIntoTheFloor();
+		Run("seconds 3");
+		Assert.Equal(3, GameController.instance.doveCollectedInLevel);
+		// the counter's flash, then the ending's new best
+		Assert.Equal(2, output.Count(line => line == "sound sfx/endlevel"));
+	}
+
+	// The wall at the top left of a level loaded from its file, the bird waiting at its start
+	Tile LoadedWall()
+	{
+		Start("Level");
+		Run("frames 20");
+		Find<LevelController>().LoadLevel("levels/chunks/first");
+		return LevelController.getActiveMap().getTile(new Vector2(0.08f, 1.68f));
+	}
+
+	void MoveBird(Vector3 position)
+	{
+		Player.transform.position = position;
+		Player.rigidbody2D.position = position;
+	}
+
+	[Fact]
+	public void ASwitchTileCrossedIsFilledOnceTheBirdLeavesIt()
+	{
+		Tile tile = LoadedWall();
+		tile.tileObject.collider2D.isTrigger = true;
+		SwitchController fill = new GameObject("switch").AddComponent<SwitchController>();
+		fill.transform.position = tile.tileObject.transform.position;
+		fill.blankFrames = new Sprite[] { new Sprite() };
+		fill.growingFrames = new Sprite[] { new Sprite(), new Sprite() };
+		MoveBird(tile.tileObject.transform.position);
+		Run("seconds 1");
+		Assert.True(Said("sound sfx/fill"));
+		Assert.NotEqual("FilledTile", tile.tileObject.tag);
+
+		MoveBird(tile.tileObject.transform.position + new Vector3(1, 0, 0));
+		Run("frames 1");
+		Assert.Equal("FilledTile", tile.tileObject.tag);
+	}
+
+	[Fact]
 	public void ChunksAheadOfTheBirdAreActivatedAndThoseBehindPutAway()
 	{
 		Start("Level");

@@ -137,6 +137,12 @@ public class PackTests : GameTest
 		Assert.Equal(2, output.Count(l => l == "sound sfx/bird"));
 		Assert.Equal(new Vector3(-0.49f, 1.285f, -0.5f), Find("bird1").transform.position);
 		Assert.Equal(1f, ((SpriteRenderer)Find("colourLayer").renderer).color.a, 2);
+		// a last state with a duration is held through it
+		Tween tween = new Tween();
+		tween.states.Add(new Tween.TweenState() { duration = 1, def = new Tween.ObjectDef() { position = Vector3.zero } });
+		tween.states.Add(new Tween.TweenState() { duration = 1, def = new Tween.ObjectDef() { position = new Vector3(2, 0, 0) } });
+		Assert.Equal(1f, tween.GetState(0.5f).position.x, 3);
+		Assert.Equal(2f, tween.GetState(1.5f).position.x, 3);
 
 		Run("click play", "seconds 1");
 		Assert.Equal("PackSelection", Scene);

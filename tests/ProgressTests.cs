@@ -160,6 +160,28 @@ public class ProgressTests : GameTest
 		Assert.Equal("start_right(Clone)", map.getTile(new Vector2(0.56f, 0.88f)).tileObject.name);
 		Assert.Null(map.getTile(new Vector2(0.88f, 0.88f)));
 		Assert.Same(map.getTile(23, 9), map.getTile(new Vector2(3.76f, 0.24f)));
+		// no tile above, left or right of the map
+		Assert.Null(map.getTile(new Vector2(0.08f, map.height * 0.16f + 0.24f)));
+		Assert.Null(map.getTile(new Vector2(-0.24f, 1.52f)));
+		Assert.Null(map.getTile(new Vector2(map.width * 0.16f + 0.08f, 1.68f)));
+	}
+
+	[Fact]
+	public void StartTilesPlaceTheBirdAndCameraInTheChunkBeingBuilt()
+	{
+		LevelController level = StartLevel();
+		PlayerController player = Find<PlayerController>();
+		XmlDocument doc = new XmlDocument();
+		doc.LoadXml("<level w=\"4\" h=\"2\"><active>-:5,start</active></level>");
+		level.CreateChunk(doc.DocumentElement);
+		Near(0.14f, 0.20f, player.transform.position);
+		Near(0.14f, 0.20f, Camera.main.transform.position);
+
+		doc.LoadXml("<level w=\"4\" h=\"2\"><active>-:7,start_left</active></level>");
+		level.CreateChunk(doc.DocumentElement);
+		Near(0.56f, 0.24f, player.transform.position);
+		Near(0.56f, 0.58f, Camera.main.transform.position);
+		Assert.Equal(180, player.rigidbody2D.rotation, 2);
 	}
 
 	[Fact]

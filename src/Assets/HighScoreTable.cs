@@ -140,12 +140,14 @@ public class HighScoreTable : MonoBehaviour {
 			isFieldActive = true;
 		}
 
+		scorePage = 0;
 		HighScore.instance.Retrieve(1);
 
 		bestScore.useLocalPosition = true;
 		bestScore.SetNumber(GameController.instance.GetBestScore());
 
-		audio = gameObject.AddComponent<AudioSource>();
+		if(audio == null)
+			audio = gameObject.AddComponent<AudioSource>();
 		audio.clip = Resources.Load("sfx/select2") as AudioClip;
 	}
 

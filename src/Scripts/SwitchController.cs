@@ -39,7 +39,7 @@ public class SwitchController : MonoBehaviour {
 		{
 			growing.UpdateAnimation(Utils.GetSpriteRenderer(parent.tileObject));
 
-			if(growing.IsFinished()) {
+			if(growing.IsFinished() && parent.tileObject.tag == "FilledTile") {
 				shoudUpdate = false;
 			}
 		}

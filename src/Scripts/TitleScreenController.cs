@@ -255,7 +255,7 @@ public class TitleScreenController : MonoBehaviour
 					}
 					if(Input.GetMouseButtonUp(0))
 					{
-						if(i == 0 && !starting) {
+						if(i == 0 && !starting && !goingToStore && !goingToCredits) {
 							transition.Fade(TransitionController.State.FadeIn);
 							starting = true;
 						}

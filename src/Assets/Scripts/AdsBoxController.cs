@@ -31,6 +31,8 @@ public class AdsBoxController : MonoBehaviour {
 				isAdDisplayed = true;
 			}
 		}
+
+		UpdateAds();
 	}
 
 	void UpdateAds() {

@@ -246,7 +246,7 @@ public class BirdStore : MonoBehaviour {
 	}
 
 	private void UnlockBird(string birdToUnlock) {
-		bool unlockSoundPlayed = birdToUnlock == "doves" ? true : false;
+		bool unlockSoundPlayed = birdToUnlock == "doves" && !GameController.instance.IsBirdUnlocked("doves");
 
 		if (GameController.instance.birdThresholds[birdSelectedIndex] <= GameController.instance.GetTotalDovesCollected() && !GameController.instance.IsBirdUnlocked(birdToUnlock)) {
 			GameController.instance.UnlockBird(birdToUnlock);

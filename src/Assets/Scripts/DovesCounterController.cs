@@ -90,15 +90,14 @@ public class DovesCounterController : MonoBehaviour {
 		int i = 0;
 		
 		labelSize = 0;
-        number = n;
-
-        if (n == bestScore + 1 && bestScore > 0 && bestDisplayCount < 0)
+        if (n == bestScore + 1 && n != number && bestScore > 0 && bestDisplayCount < 0)
         {
             bestDisplayCount = 140;
 
             if (GameController.instance.IsSfxEnabled())
                 audio.Play();
         }
+        number = n;
 
 
 		for (int j = 0; j < figures.Count; ++j)

@@ -185,9 +185,10 @@ public class EndingController : MonoBehaviour {
 		}
 
 		// Ralnozo button
+		Utils.GetSpriteRenderer(ralnozoButton).sprite = ralnozoFrames[0];
 		if (ralnozoButton.collider2D && ralnozoButton.collider2D.OverlapPoint(mousePos)) {
 			if (Input.GetMouseButton(0) || Input.GetMouseButtonUp(0)) {
-				Utils.GetSpriteRenderer(adsButton).sprite = ralnozoFrames[1];	
+				Utils.GetSpriteRenderer(ralnozoButton).sprite = ralnozoFrames[1];	
 			}
 
 			if (Input.GetMouseButtonUp(0)) {

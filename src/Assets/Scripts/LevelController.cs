@@ -549,7 +549,7 @@ public class LevelController : MonoBehaviour {
 
     private void appendTiles(TileMap layer, string tileName, int count) {
         if (tileName == "start") {
-            Vector2 position = map.getCurrentTilePosition() + new Vector2(0.2f, 0.08f) + new Vector2(-0.22f, -0.04f);
+            Vector2 position = layer.getCurrentTilePosition() + new Vector2(0.2f, 0.08f) + new Vector2(-0.22f, -0.04f);
             player.setStartPosition(position);
             camera.transform.position = new Vector3(position.x, position.y, camera.transform.position.z);
         }
@@ -560,7 +560,7 @@ public class LevelController : MonoBehaviour {
             camera.transform.position = new Vector3(position.x, position.y, camera.transform.position.z) + new Vector3(0, 0, 0);
         }
         if (tileName == "start_left") {
-            Vector2 position = map.getCurrentTilePosition() + new Vector2(0.08f, 0.08f);
+            Vector2 position = layer.getCurrentTilePosition() + new Vector2(0.08f, 0.08f);
             player.setStartPosition(position);
             player.SetStartAngle(-90);
             camera.transform.position = new Vector3(position.x, position.y, camera.transform.position.z) + new Vector3(0, 0.34f, 0);

@@ -197,6 +197,7 @@ public class TileMap : MonoBehaviour
 	
 	public Tile getTile(int x,int y)
 	{
+		if(x < 0 || x >= width || y < 0) return null;
 		return getTile(x + y * width);
 	}
 	

@@ -23,7 +23,7 @@ public class Tween
 		float time = 0;
 		int index = -1;
 		
-		for(int i = 0; i < states.Count; i++)
+		for(int i = 0; i < states.Count - 1; i++)
 		{
 			if(t >= time) {
 				if(t < time + states[i].duration) {
