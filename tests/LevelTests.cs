@@ -89,36 +89,25 @@ public class LevelTests : GameTest
 		Assert.Equal(2, output.Count(line => line == "sound sfx/endlevel"));
 	}
 
-	// The wall at the top left of a level loaded from its file, the bird waiting at its start
-	Tile LoadedWall()
-	{
-		Start("Level");
-		Run("frames 20");
-		Find<LevelController>().LoadLevel("levels/chunks/first");
-		return LevelController.getActiveMap().getTile(new Vector2(0.08f, 1.68f));
-	}
-
-	void MoveBird(Vector3 position)
-	{
-		Player.transform.position = position;
-		Player.rigidbody2D.position = position;
-	}
-
 	[Fact]
 	public void ASwitchTileCrossedIsFilledOnceTheBirdLeavesIt()
 	{
-		Tile tile = LoadedWall();
+		// on the wall at the top left of a level loaded from its file, the bird waiting on it
+		Start("Level");
+		Run("frames 20");
+		Find<LevelController>().LoadLevel("levels/chunks/first");
+		Tile tile = LevelController.getActiveMap().getTile(new Vector2(0.08f, 1.68f));
 		tile.tileObject.collider2D.isTrigger = true;
 		SwitchController fill = new GameObject("switch").AddComponent<SwitchController>();
 		fill.transform.position = tile.tileObject.transform.position;
 		fill.blankFrames = new Sprite[] { new Sprite() };
 		fill.growingFrames = new Sprite[] { new Sprite(), new Sprite() };
-		MoveBird(tile.tileObject.transform.position);
+		Player.setStartPosition(tile.tileObject.transform.position);
 		Run("seconds 1");
 		Assert.True(Said("sound sfx/fill"));
 		Assert.NotEqual("FilledTile", tile.tileObject.tag);
 
-		MoveBird(tile.tileObject.transform.position + new Vector3(1, 0, 0));
+		Player.setStartPosition(tile.tileObject.transform.position + new Vector3(1, 0, 0));
 		Run("frames 1");
 		Assert.Equal("FilledTile", tile.tileObject.tag);
 	}
