@@ -13,7 +13,7 @@ public class IntroController : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		if(starting && (transition.getState() == TransitionController.State.OnScreen)){
+		if(starting && (transition.getState() == TransitionController.State.None)){
 			Application.LoadLevel("Splash");
 		}
 	}

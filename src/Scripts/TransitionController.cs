@@ -6,11 +6,6 @@ public class TransitionController : MonoBehaviour {
 		None,
 		FadeIn,
 		FadeOut,
-		Idle = None,
-		Hidden = None,
-		Black = None,
-		Hold = None,
-		OnScreen = None,
 	}
 	public GameObject camera;
 	public GameObject transitionTilePrefab;

@@ -147,7 +147,7 @@ public class PackSelectionController : MonoBehaviour {
 		}
 		
 		if(starting || credits) {
-			if(transition.getState() == TransitionController.State.Black) {
+			if(transition.getState() == TransitionController.State.None) {
 				if(starting) {
 					Application.LoadLevel("Level");
 				}

@@ -94,11 +94,11 @@ public class BirdStore : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 
-		if (goingBack && transition.getState() == TransitionController.State.Hidden) {
+		if (goingBack && transition.getState() == TransitionController.State.None) {
 			Application.LoadLevel("TitleScreen");
 		}
 
-		if (goingToCredits && transition.getState() == TransitionController.State.Hidden) {
+		if (goingToCredits && transition.getState() == TransitionController.State.None) {
 			Application.LoadLevel("Credits");
 		}
 

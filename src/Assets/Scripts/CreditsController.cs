@@ -76,7 +76,7 @@ public class CreditsController : MonoBehaviour {
 	void Update () {
         if (starting)
         {
-            if (transition.getState() == TransitionController.State.Hold)
+            if (transition.getState() == TransitionController.State.None)
                 Application.LoadLevel("TitleScreen");
 
             return;

@@ -51,12 +51,12 @@ public class EndScreenController : MonoBehaviour {
 	void Update () {
 		UpdateSocialButtons ();
 
-        if (transition.getState() == TransitionController.State.Hold && shouldDisplayText)
+        if (transition.getState() == TransitionController.State.None && shouldDisplayText)
         {
             shouldDisplayText = false;
         }
 		
-		if (starting && transition.getState() == TransitionController.State.Hold) {
+		if (starting && transition.getState() == TransitionController.State.None) {
             GameController.instance.Reset();
             GameController.instance.UnlockNextPack();
 			Application.LoadLevel ("PackSelection");

@@ -240,7 +240,7 @@ public class LevelController : MonoBehaviour {
             UpdateLevelChunks();
         }
 
-        if ((restarting || finishing) && transition.getState() == TransitionController.State.Idle) {
+        if ((restarting || finishing) && transition.getState() == TransitionController.State.None) {
             if (GameController.instance.shouldStartEndScreen) {
                 GameController.instance.SetLastLevelPlayedInPack(GameController.instance.GetCurrentPack(), -1);
                 if (GameController.instance.GetCurrentPack() == 2) {
@@ -261,11 +261,11 @@ public class LevelController : MonoBehaviour {
                 }
             }
         } 
-        if (exiting && transition.getState() == TransitionController.State.Idle) {
+        if (exiting && transition.getState() == TransitionController.State.None) {
             Application.LoadLevel("TitleScreen");
         }
 
-        if (goingToShop && transition.getState() == TransitionController.State.Idle) {
+        if (goingToShop && transition.getState() == TransitionController.State.None) {
             Application.LoadLevel("BirdStore");
         }
     }

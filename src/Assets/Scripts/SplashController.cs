@@ -154,7 +154,7 @@ public class SplashController : MonoBehaviour
 
 		if(starting)
 		{
-			if(transition.getState() == TransitionController.State.Black)
+			if(transition.getState() == TransitionController.State.None)
 				Application.LoadLevel("TitleScreen");
 		}
 	}
