@@ -36,7 +36,7 @@ public class KeyController : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-		player = (PlayerController)LevelController.getPlayer();
+		player = LevelController.getPlayer();
 		parent = LevelController.getActiveMap().getTile(transform.position + new Vector3(0.08f, 0.08f, 0));
 		initPosition = transform.position;
 		

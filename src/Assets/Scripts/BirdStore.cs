@@ -84,7 +84,7 @@ public class BirdStore : MonoBehaviour {
 			adsButton.SetActive(false);
 		}
 
-		Vector3 topRightCorner = (Vector3) Utils.GetCorner(Utils.Corner.TopRight);
+		Vector3 topRightCorner = Utils.GetCorner(Utils.Corner.TopRight);
 
 		back.transform.position = Camera.main.transform.position + topRightCorner + new Vector3(-0.16f, -0.16f, 1);
 

@@ -68,7 +68,7 @@ public class CardMenuController : MonoBehaviour {
 	}
 
 	private void UpdateButtons() {
-		Vector2 mousePos = (Vector2)Camera.main.ScreenToWorldPoint (Input.mousePosition);
+		Vector2 mousePos = Camera.main.ScreenToWorldPoint (Input.mousePosition);
 		GameObject[] buttons = {play, back, left, right};
 		Sprite[][] states = {playStates, backStates, leftStates, rightStates};
 		

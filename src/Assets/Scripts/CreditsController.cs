@@ -92,7 +92,7 @@ public class CreditsController : MonoBehaviour {
     }
 	
 	private void UpdateButtons() {
-		Vector2 mousePos = (Vector2)Camera.main.ScreenToWorldPoint (Input.mousePosition);
+		Vector2 mousePos = Camera.main.ScreenToWorldPoint (Input.mousePosition);
 		
 		ralnozoOn.renderer.enabled = true;
 		ralnozoOver.renderer.enabled = false;

@@ -52,7 +52,7 @@ public class DovesCounterController : MonoBehaviour {
 		for (int i = 0; i < figures.Count; i++) {
 			Vector3 pos = Utils.GetCorner(Utils.Corner.TopLeft);
 			pos.x = 0;
-			pos = pos + ((Component)camera).transform.position + new Vector3(labelSize + x - (labelSize / 2), -0.16f, 0);
+			pos = pos + camera.transform.position + new Vector3(labelSize + x - (labelSize / 2), -0.16f, 0);
 			
 			x -= Utils.GetSpriteRenderer(figures[i]).bounds.size.x + 0.01f;
 			
@@ -70,7 +70,7 @@ public class DovesCounterController : MonoBehaviour {
 
             bestDisplayCount--;
 
-            Vector3 pos = ((Component)camera).transform.position;
+            Vector3 pos = camera.transform.position;
             pos.z = 0;
             pos.y += 0.7f;
             best.transform.position = pos;
@@ -116,7 +116,7 @@ public class DovesCounterController : MonoBehaviour {
                 figures.Add(figure);
             }
 
-            SpriteRenderer sr = (SpriteRenderer)figures[i].renderer as SpriteRenderer;
+            SpriteRenderer sr = figures[i].renderer as SpriteRenderer;
 
             if (dark)
                 sr.sprite = numbers[d];
@@ -141,7 +141,7 @@ public class DovesCounterController : MonoBehaviour {
                     figures.Add(figure);
                 }
 
-                SpriteRenderer sr = (SpriteRenderer)figures[i].renderer as SpriteRenderer;
+                SpriteRenderer sr = figures[i].renderer as SpriteRenderer;
 
                 if (dark)
                     sr.sprite = numbers[d];

@@ -64,7 +64,7 @@ public class EndScreenController : MonoBehaviour {
 	}
 	
 	private void UpdateSocialButtons() {
-		Vector2 mousePos = (Vector2)Camera.main.ScreenToWorldPoint (Input.mousePosition);
+		Vector2 mousePos = Camera.main.ScreenToWorldPoint (Input.mousePosition);
 		
 		buttonPressed = false;
 		

@@ -460,9 +460,9 @@ public class LevelController : MonoBehaviour {
         TileMap fg = gameObject.AddComponent<TileMap>();
         
         if (levelNode != null) {
-            int width = int.Parse((string)levelNode.attributes["w"]);
-            int height = int.Parse((string)levelNode.attributes["h"]);
-            gameObject.name = (string)levelNode.attributes["name"];
+            int width = int.Parse(levelNode.attributes["w"]);
+            int height = int.Parse(levelNode.attributes["h"]);
+            gameObject.name = levelNode.attributes["name"];
 
             map.setSize(width, height);
             bg.setSize(width, height);
