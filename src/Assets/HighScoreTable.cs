@@ -57,9 +57,9 @@ public class HighScoreTable : MonoBehaviour {
 			oldBackSpace = Input.GetKey(KeyCode.Backspace);
 			
 			TextMesh tm = namePrompt.GetComponent<TextMesh>();
-			int cByte = (int)(Time.timeSinceLevelLoad * 2);
+			int cursorBlink = (int)(Time.timeSinceLevelLoad * 2);
 			tm.text = playerName;
-			if((cByte & 1) == 0){
+			if((cursorBlink & 1) == 0){
 				tm.text += "l";
 			}
 		}else{

@@ -82,14 +82,14 @@ public class PackSelectionUIController : MonoBehaviour {
 	
 	protected void UpdateCogButton() {
 		Vector2 mouse = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-		SpriteRenderer spriteRendererExit = cog.renderer as SpriteRenderer;
-		spriteRendererExit.sprite = cogStates[0];
+		SpriteRenderer spriteRenderer = cog.renderer as SpriteRenderer;
+		spriteRenderer.sprite = cogStates[0];
 		if(cog.collider2D && cog.collider2D.OverlapPoint(mouse)) {
 			if(Input.GetMouseButtonUp(0)) {
 				parent.GoToCredits();
 			}
 			if(Input.GetMouseButton(0) || Input.GetMouseButtonUp(0)) {
-				spriteRendererExit.sprite = cogStates[1];
+				spriteRenderer.sprite = cogStates[1];
 				buttonPressed = true;
 			}
 		}
@@ -97,11 +97,11 @@ public class PackSelectionUIController : MonoBehaviour {
 	
 	protected void UpdateDropDownButton() {
 		Vector2 mouse = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-		SpriteRenderer spriteRendererExit = dropdown.renderer as SpriteRenderer;
-		spriteRendererExit.sprite = dropdownStates[0];
+		SpriteRenderer spriteRenderer = dropdown.renderer as SpriteRenderer;
+		spriteRenderer.sprite = dropdownStates[0];
 		if(dropdown.collider2D && dropdown.collider2D.OverlapPoint(mouse)) {
 			if(Input.GetMouseButton(0) || Input.GetMouseButtonUp(0)) {
-				spriteRendererExit.sprite = dropdownStates[1];
+				spriteRenderer.sprite = dropdownStates[1];
 				buttonPressed = true;
 			}
 			if(Input.GetMouseButtonUp(0)) {
@@ -129,11 +129,11 @@ public class PackSelectionUIController : MonoBehaviour {
 		Vector2 mouse = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 		for(int i = 0; i<dropDownItems.Count; i++) {
 			if(dropdownEnabled) {    
-				SpriteRenderer spriteRendererExit = dropDownItems[i].gameObject.renderer as SpriteRenderer;
-				spriteRendererExit.sprite = dropDownItems[i].states[0];
+				SpriteRenderer spriteRenderer = dropDownItems[i].gameObject.renderer as SpriteRenderer;
+				spriteRenderer.sprite = dropDownItems[i].states[0];
 				if(dropDownItems[i].gameObject.collider2D && dropDownItems[i].gameObject.collider2D.OverlapPoint(mouse)) {
 					if(Input.GetMouseButton(0) || Input.GetMouseButtonUp(0)) {
-						spriteRendererExit.sprite = dropDownItems[i].states[1];
+						spriteRenderer.sprite = dropDownItems[i].states[1];
 						buttonPressed = true;
 					}
 					if(Input.GetMouseButtonUp(0)) {

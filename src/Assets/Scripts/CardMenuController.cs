@@ -44,9 +44,9 @@ public class CardMenuController : MonoBehaviour {
         {
             UpdateButtons();
 
-            TextMesh text2 = doveCountLabel.GetComponent<TextMesh>();
-            if (text2 != null)
-                doveIcon.transform.position = transform.position + new Vector3(-text2.renderer.bounds.size.x + 0.32f, 0.51f, -0.5f);
+            TextMesh text = doveCountLabel.GetComponent<TextMesh>();
+            if (text != null)
+                doveIcon.transform.position = transform.position + new Vector3(-text.renderer.bounds.size.x + 0.32f, 0.51f, -0.5f);
         }
 	}
 

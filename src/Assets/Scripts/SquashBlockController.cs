@@ -62,25 +62,25 @@ public class SquashBlockController : MonoBehaviour
 				}
 			}
 
-			Vector2 test = parent.path.getSegment(0).a;
-			Vector2 test2 = parent.path.getSegment(0).b;
+			Vector2 from = parent.path.getSegment(0).a;
+			Vector2 to = parent.path.getSegment(0).b;
 
 			if(reversed) {
-				test = parent.path.getSegment(0).b;
-				test2 = parent.path.getSegment(0).a;
+				from = parent.path.getSegment(0).b;
+				to = parent.path.getSegment(0).a;
 			}
 			
 			if(triggered)
 			{
 				if(Time.timeSinceLevelLoad - fallTime > fallDelay)
 				{
-					Vector3 dir = new Vector3(test2.x,test2.y,0)-parent.tileObject.transform.position;  
+					Vector3 dir = new Vector3(to.x,to.y,0)-parent.tileObject.transform.position;  
 					dir.z = 0;
 
 					if(dir.magnitude < speed*3/2f) {
 						dir = Vector3.zero;
 						
-						parent.tileObject.transform.position = new Vector3(test2.x,test2.y,parent.tileObject.transform.position.z);
+						parent.tileObject.transform.position = new Vector3(to.x,to.y,parent.tileObject.transform.position.z);
 
 						if(goingBack == false) {
 							LevelController.getCamera().Shake();
@@ -110,8 +110,7 @@ public class SquashBlockController : MonoBehaviour
 			}
 			else
 			{
-				Vector3 test3 = new Vector3(test.x,test.y,parent.tileObject.transform.position.z);
-				parent.tileObject.transform.position = test3;
+				parent.tileObject.transform.position = new Vector3(from.x,from.y,parent.tileObject.transform.position.z);
 			}
 		}
 		
@@ -136,9 +135,8 @@ public class SquashBlockController : MonoBehaviour
 		fallTime = 0;
 		reversed = false;
 		
-		Vector2 test = parent.path.getSegment(0).a;
+		Vector2 from = parent.path.getSegment(0).a;
 
-		Vector3 test3 = new Vector3(test.x,test.y,parent.tileObject.transform.position.z);
-		parent.tileObject.transform.position = test3;
+		parent.tileObject.transform.position = new Vector3(from.x,from.y,parent.tileObject.transform.position.z);
 	}
 }

@@ -13,7 +13,7 @@ public class TileMap : MonoBehaviour
 	public Vector2 entrancePosition;
 	private int currentTileIndex; //index of current tile to write
 	private Tile[] tileList; //list of the tiles written
-	private GameObject[] tileList2; //list of the tiles written
+	private GameObject[] tileObjectList; //game objects of the tiles written
 
 	public List<BirdController.BirdDef> birds = new List<BirdController.BirdDef>();
 	public Vector3[] birdsPosition;
@@ -28,7 +28,7 @@ public class TileMap : MonoBehaviour
 		this.width = width;
 		this.height = height;
 		tileList = new Tile[width * height + 1];
-		tileList2 = new GameObject[width * height + 1];
+		tileObjectList = new GameObject[width * height + 1];
 	}
 	
 	//writes a tile in the next free position
@@ -45,9 +45,9 @@ public class TileMap : MonoBehaviour
 			
 			if(tile == null) {
 				tileList[currentTileIndex] = null;
-				tileList2[currentTileIndex] = null;
+				tileObjectList[currentTileIndex] = null;
 			} else {
-				tileList2[currentTileIndex] = null;
+				tileObjectList[currentTileIndex] = null;
 				
 				if(tile.tag == "Bird") {
 					Vector2 offset = Vector3.zero;
@@ -74,7 +74,7 @@ public class TileMap : MonoBehaviour
 					newTile.transform.position = pos;
 					newTile.transform.parent = gameObject.transform;
 					
-					tileList2[currentTileIndex] = newTile;
+					tileObjectList[currentTileIndex] = newTile;
 					tileList[currentTileIndex] = new Tile(newTile);
 				}
 			}
@@ -89,14 +89,14 @@ public class TileMap : MonoBehaviour
 		{
 			for(int y = 1; y < height-1;y++)
 			{
-				GameObject tile = tileList2[x + y*width];
+				GameObject tile = tileObjectList[x + y*width];
 				
 				if(tile == null || tile.layer != 9) continue;
 				
-				GameObject left = tileList2[x-1 + y*width];
-				GameObject right = tileList2[x+1 + y*width];
-				GameObject bottom = tileList2[x + (y+1)*width];
-				GameObject top = tileList2[x + (y-1)*width];
+				GameObject left = tileObjectList[x-1 + y*width];
+				GameObject right = tileObjectList[x+1 + y*width];
+				GameObject bottom = tileObjectList[x + (y+1)*width];
+				GameObject top = tileObjectList[x + (y-1)*width];
 				
 				if(left && left.layer == 9 && right && right.layer == 9 && bottom && bottom.layer == 9 && top && top.layer == 9)
 				{

@@ -133,7 +133,6 @@ public class Utils : MonoBehaviour
 
 	public static SpriteRenderer GetSpriteRenderer(GameObject obj)
 	{
-		SpriteRenderer sr = obj.renderer as SpriteRenderer;
-		return sr;
+		return obj.renderer as SpriteRenderer;
 	}
 }
