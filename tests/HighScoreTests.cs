@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 7: the web high-score table, opened from the ending panel after a crash.
+// The web high-score table, opened from the ending panel after a crash.
 public class HighScoreTests : GameTest
 {
 	public HighScoreTests()

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 5 and 6: the endless level and the ending panel.
+// The endless level and the ending panel.
 public class LevelTests : GameTest
 {
 	PlayerController Player { get { return Find<PlayerController>(); } }

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 8: pack selection; job 9: end of pack; job 10: final ending.
+// Pack selection, the end of a pack and the final ending.
 public class PackTests : GameTest
 {
 	// Drags the packs one screen to the left: the next pack comes in.

@@ -5,7 +5,7 @@ using System.Xml;
 using UnityEngine;
 using Xunit;
 
-// Job 11: progress; job 12: the level's calls, chunks and tile map; job 13: transitions.
+// Progress, the level's calls, chunks and tile map, and transitions.
 public class ProgressTests : GameTest
 {
 	static void Near(float x, float y, Vector3 v)

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Jobs 2, 3 and 4: the title screen, the settings and the aviary.
+// The title screen, the settings and the aviary.
 public class ScreenTests : GameTest
 {
 	[Fact]

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 1: start-up, from the intro to the title screen.
+// Start-up, from the intro to the title screen.
 public class StartTests : GameTest
 {
 	[Fact]
